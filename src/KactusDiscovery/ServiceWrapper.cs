@@ -1,0 +1,21 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Canal WCF con sesion hacia el servidor de aplicaciones: net.tcp://host:puerto/contrato
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public T Channel;
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            ChannelFactory<T> factory = new ChannelFactory<T>(binding,
+                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+            KnownTypesBehavior.Apply(factory.Endpoint);
+            Channel = factory.CreateChannel();
+        }
+    }
+}
