@@ -28,7 +28,7 @@ namespace AppServer
         {
             AppService.users = users;
             ServiceHost host = new ServiceHost(typeof(AppService));
-            ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IKNmIcrccWCF), new NetTcpBinding(SecurityMode.None),
+            ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IKNmIcrccWCF), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://localhost:" + port + "/" + typeof(IKNmIcrccWCF).Name);
             KnownTypesBehavior.Apply(endpoint);
             host.Open();
