@@ -9,7 +9,7 @@ namespace KNmIcrccBD
     [ComVisible(true) ]
     public interface IKNmIcrcc
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(
             object p_data_in,
@@ -56,8 +56,8 @@ namespace KNmIcrccBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmIcrcc()
@@ -66,7 +66,7 @@ namespace KNmIcrccBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -74,11 +74,11 @@ namespace KNmIcrccBD
             return;
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<ServiceReference.IKNmIcrccWCF> serviceProxy = new ServiceWrapper<ServiceReference.IKNmIcrccWCF>(valueA,valueB);
+            g_host = host;
+            g_port = port;
+            ServiceWrapper<ServiceReference.IKNmIcrccWCF> serviceProxy = new ServiceWrapper<ServiceReference.IKNmIcrccWCF>(host,port);
             com = serviceProxy.Channel;
         }
 
