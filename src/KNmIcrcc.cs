@@ -78,8 +78,7 @@ namespace KNmIcrccBD
         {
             g_host = host;
             g_port = port;
-            ServiceWrapper<ServiceReference.IKNmIcrccWCF> serviceProxy = new ServiceWrapper<ServiceReference.IKNmIcrccWCF>(host,port);
-            com = serviceProxy.Channel;
+            com = new ServiceWrapper<ServiceReference.IKNmIcrccWCF>(host,port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -487,8 +486,7 @@ namespace KNmIcrccBD
             try
             {
                 object[] v_data_in = (object[])pDataIN;
-                int retorno = com.GenerarRMT(v_data_in);
-                return retorno;
+                return com.GenerarRMT(v_data_in);
             }
             catch (FaultException ex)
             {
